@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+
+public class LightProbeBlendDebug : MonoBehaviour
+{
+    [SerializeField] LightProbeStorage storage1;
+    [SerializeField] LightProbeStorage storage2;
+    [SerializeField, Range(0f, 1f)] float blend;
+
+    public void FindLightProbes()
+    {
+    }
+
+    public void BlendAndApply()
+    {
+        var harmonics = LightmapSettings.lightProbes.bakedProbes;
+        var poss = LightmapSettings.lightProbes.positions;
+
+        for (int i = 0; i < storage1.harmonics.Length; i++)
+        {
+            if (storage1.GetHarmonicsIdByPosition(ref poss, storage1.positions[i], storage1.precision) > -1)
+            {
+                for (int j = 0; j < 9; j++)
+                    harmonics[i][0, j] = (storage1.harmonics[i].c1[j] * ((1 - blend))
+                                    + storage2.harmonics[i].c1[j] * blend) * storage1.harmonicsMul;
+                for (int j = 0; j < 9; j++)
+                    harmonics[i][1, j] = (storage1.harmonics[i].c2[j] * (1 - blend)
+                                    + storage2.harmonics[i].c2[j] * blend) * storage1.harmonicsMul;
+                for (int j = 0; j < 9; j++)
+                    harmonics[i][2, j] = (storage1.harmonics[i].c3[j] * (1 - blend)
+                                    + storage2.harmonics[i].c3[j] * blend) * storage1.harmonicsMul;
+            }
+            else
+            {
+                Debug.LogWarning("Can't find baked probe #" + i.ToString());
+            }
+        }
+
+        LightmapSettings.lightProbes.bakedProbes = harmonics;
+    }
+
+    private void OnValidate()
+    {
+        if (Application.isPlaying) return;
+        if (storage1 == null || storage2 == null) return;
+        BlendAndApply();
+    }
+}
