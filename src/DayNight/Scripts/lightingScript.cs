@@ -211,7 +211,7 @@ public class lightingScript : MonoBehaviour
                 storage1 = dayTransform.GetComponent<LightProbeStorage>();
             }
 
-            GameObject nightGO = GameObject.Find("Night");
+            var nightGO = go.transform.Find("Night");
             if (nightGO != null)
             {
                 storage2 = nightGO.GetComponent<LightProbeStorage>();

@@ -9,6 +9,21 @@ public class LightProbeBlendDebug : MonoBehaviour
 
     public void FindLightProbes()
     {
+        var go = GameObject.Find("LightProbes");
+        if (go != null)
+        {
+            var dayTransform = go.transform.Find("Day");
+            if (dayTransform != null)
+            {
+                storage1 = dayTransform.GetComponent<LightProbeStorage>();
+            }
+
+            var nightTransform = go.transform.Find("Night");
+            if (nightTransform != null)
+            {
+                storage2 = nightTransform.GetComponent<LightProbeStorage>();
+            }
+        }
     }
 
     public void BlendAndApply()
