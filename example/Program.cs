@@ -17,18 +17,16 @@ public static class Program
         Send("Start");
 
         var spot = lighting.spotlights[0].GetComponent<Light>();
-        var block = new MaterialPropertyBlock();
         var progresses = args.Length > 0 ? args.Select(a => float.Parse(a, CultureInfo.InvariantCulture)) : new[] { 0f, 0.5f, 1f };
         foreach (var progress in progresses)
         {
             lighting.UpdateDayNightBlend(progress);
             lighting.depthFogManager.gameObject.SendMessage("Update");
-            var maps = Object.FindObjectsOfType<Renderer>().Select(r => { r.GetPropertyBlock(block); return block.GetTexture("_SecondLightmap")?.name ?? "none"; });
             Console.WriteLine($"progress {progress}: scene {SceneManager.GetActiveScene().name}; sun {lighting.directLight.color} x {lighting.directLight.intensity}; "
                 + $"ambient {Shader.GetGlobalColor("_AmbientColor")}; shadow {Shader.GetGlobalFloat("_ShadowIntensity")}; "
                 + $"fog {RenderSettings.fogColor} from {RenderSettings.fogStartDistance} to {RenderSettings.fogEndDistance}; spot {spot.color} x {spot.intensity}; "
                 + $"LIGHTMAP_BLEND_ON {Shader.IsKeywordEnabled("LIGHTMAP_BLEND_ON")}; _LightmapBlend {Shader.GetGlobalFloat("_LightmapBlend")}; "
-                + $"probe {LightmapSettings.lightProbes.bakedProbes[0][0, 0]}; _SecondLightmap {string.Join(", ", maps)}");
+                + $"probe {LightmapSettings.lightProbes.bakedProbes[0][0, 0]}; _SecondLightmap {SecondLightmaps()}");
         }
 
         SceneManager.LoadScene("catcher", LoadSceneMode.Additive);
@@ -106,6 +104,13 @@ public static class Program
             c2 = Enumerable.Repeat(2 * value, 9).ToArray(),
             c3 = Enumerable.Repeat(3 * value, 9).ToArray(),
         }).ToArray();
+    }
+
+    // Each renderer's _SecondLightmap, by name.
+    public static string SecondLightmaps()
+    {
+        var block = new MaterialPropertyBlock();
+        return string.Join(", ", Object.FindObjectsOfType<Renderer>().Select(r => { r.GetPropertyBlock(block); return block.GetTexture("_SecondLightmap")?.name ?? "none"; }));
     }
 
     // Sends a message to every active object, as Unity does for Awake, Start and Update.

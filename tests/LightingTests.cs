@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Reflection;
 using Undying.Service;
 using UnityEngine;
@@ -24,16 +23,6 @@ public class LightingTests
     static void Set(object target, string field, object value) =>
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
-    static Texture SecondLightmap(Renderer renderer)
-    {
-        var block = new MaterialPropertyBlock();
-        renderer.GetPropertyBlock(block);
-        return block.GetTexture("_SecondLightmap");
-    }
-
-    static string SecondLightmaps() =>
-        string.Join(",", UnityEngine.Object.FindObjectsOfType<Renderer>().Select(r => SecondLightmap(r)?.name ?? "none"));
-
     static LightProbeStorage Storage(string name) => GameObject.Find("LightProbes").transform.Find(name).GetComponent<LightProbeStorage>();
 
     static float[] Probe(int index)
@@ -52,14 +41,14 @@ public class LightingTests
     }
 
     [Theory]
-    [InlineData(false, "night_0,night_1,none")]
-    [InlineData(true, "none,night_1,none")]
+    [InlineData(false, "night_0, night_1, none")]
+    [InlineData(true, "none, night_1, none")]
     public void StartGivesEachLightmappedRendererTheNightMapAtItsIndexModuloTheCount(bool firstMapMissing, string expected)
     {
         Program.BuildScene();
         if (firstMapMissing) GameObject.Find("Lightmaps").transform.Find("Night").GetComponent<ftLightmapsStorage>().maps[0] = null;
         Started(0);
-        Assert.Equal(expected, SecondLightmaps());
+        Assert.Equal(expected, Program.SecondLightmaps());
     }
 
     [Fact]
@@ -169,9 +158,9 @@ public class LightingTests
     {
         var debug = Started(Program.BuildScene().gameObject.AddComponent<LightmapBlendDebug>());
         debug.ClearSecondLightmap();
-        Assert.Equal("none,none,none", SecondLightmaps());
+        Assert.Equal("none, none, none", Program.SecondLightmaps());
         debug.SetSecondLightmap();
-        Assert.Equal("night_0,night_1,none", SecondLightmaps());
+        Assert.Equal("night_0, night_1, none", Program.SecondLightmaps());
         debug.ToggleKeyworld(true);
         Assert.True(Shader.IsKeywordEnabled(keyword));
         debug.ToggleKeyworld(false);
