@@ -1,6 +1,7 @@
 using System.Reflection;
 using Undying.Service;
 using UnityEngine;
+using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -114,9 +115,23 @@ public class LightingTests
         var lighting = Program.BuildScene();
         Storage("Day").harmonicsMul = 2f;
         Storage("Day").positions = new[] { new Vector3(0f, 1f, 0f), new Vector3(4f, 1.5f, 2f) };
+        LightmapSettings.lightProbes.positions = new[] { new Vector3(4f, 1f, 2f), new Vector3(0f, 1f, 0f) };
         Started(lighting).UpdateDayNightBlend(0.5f);
-        Assert.Equal(new[] { 4f, 8f, 12f }, Probe(0));
-        Assert.Equal(new[] { 0f, 0f, 0f }, Probe(1));
+        Assert.Equal(new[] { 4f, 8f, 12f }, Probe(1));
+        Assert.Equal(new[] { 0f, 0f, 0f }, Probe(0));
+    }
+
+    [Fact]
+    public void WithoutLightsOrFogManagerTheBlendStillRunsAndTheCatcherTurnsFogOff()
+    {
+        var lighting = Program.BuildScene();
+        foreach (var name in new[] { "Sun", "Spotlight", "Fog" })
+            GameObject.Find(name).SetActive(false);
+        Started(lighting).UpdateDayNightBlend(1f);
+        Assert.Equal(new[] { 3f, 6f, 9f }, Probe(0));
+        RenderSettings.fog = true;
+        new GameObject("Catcher").AddComponent<LightingCatcher>().gameObject.SendMessage("Start");
+        Assert.Equal((lighting.skyboxManager.skyMat, false), (RenderSettings.skybox, RenderSettings.fog));
     }
 
     [Theory]
@@ -172,6 +187,7 @@ public class LightingTests
     {
         var debug = Program.BuildScene().gameObject.AddComponent<LightProbeBlendDebug>();
         Set(debug, "blend", 0.25f);
+        LightmapSettings.lightProbes = new LightProbes { positions = new[] { new Vector3(4f, 1f, 2f) }, bakedProbes = new SphericalHarmonicsL2[1] };
         debug.FindLightProbes();
         debug.BlendAndApply();
         Assert.Equal(new[] { 1.5f, 3f, 4.5f }, Probe(0));

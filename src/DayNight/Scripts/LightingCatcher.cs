@@ -13,7 +13,8 @@ public class LightingCatcher : MonoBehaviour
 
             var depthData = lightingScriptInstance.depthFogManager;
             RenderSettings.skybox = lightingScriptInstance.skyboxManager.skyMat;
-            RenderSettings.fog = depthData.useFog;
+            RenderSettings.fog = depthData != null && depthData.useFog;
+            if (depthData == null) return;
             RenderSettings.fogStartDistance = depthData.fogStart;
             RenderSettings.fogEndDistance = depthData.fogEnd;
             RenderSettings.fogDensity = depthData.fogDensity;

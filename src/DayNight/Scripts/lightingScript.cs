@@ -185,7 +185,7 @@ public class lightingScript : MonoBehaviour
             pss = LightmapSettings.lightProbes.positions;
         }
 
-        if (transform.GetComponentInChildren<Light>().type == LightType.Directional)
+        if (transform.GetComponentInChildren<Light>() != null && transform.GetComponentInChildren<Light>().type == LightType.Directional)
         {
             directLight = transform.GetComponentInChildren<Light>();
         }
@@ -410,7 +410,8 @@ public class lightingScript : MonoBehaviour
 
     public void SetFogColor(Color color)
     {
-        depthFogManager.fogColor = color;
+        if (depthFogManager != null)
+            depthFogManager.fogColor = color;
     }
 
     public float GetDayFogStart()
@@ -425,7 +426,8 @@ public class lightingScript : MonoBehaviour
 
     public void SetFogStart(float value)
     {
-        depthFogManager.fogStart= value;
+        if (depthFogManager != null)
+            depthFogManager.fogStart= value;
     }
 
     public float GetDayFogEnd()
@@ -440,7 +442,8 @@ public class lightingScript : MonoBehaviour
 
     public void SetFogEnd(float value)
     {
-        depthFogManager.fogEnd = value;
+        if (depthFogManager != null)
+            depthFogManager.fogEnd = value;
     }
 
 
@@ -456,18 +459,19 @@ public class lightingScript : MonoBehaviour
 
         for (int i = 0; i < storage1.harmonics.Length; i++)
         {
-            if (storage1.GetHarmonicsIdByPosition(ref pss, storage1.positions[i], storage1.precision) > -1)
+            int id = storage1.GetHarmonicsIdByPosition(ref pss, storage1.positions[i], storage1.precision);
+            if (id > -1)
             {
-                if (i >= shs.Length) break;
+                if (id >= shs.Length) continue;
 
                 for (int j = 0; j < 9; j++)
-                    shs[i][0, j] = (storage1.harmonics[i].c1[j] * ((1 - blend))
+                    shs[id][0, j] = (storage1.harmonics[i].c1[j] * ((1 - blend))
                                     + storage2.harmonics[i].c1[j] * blend) * storage1.harmonicsMul;
                 for (int j = 0; j < 9; j++)
-                    shs[i][1, j] = (storage1.harmonics[i].c2[j] * (1 - blend)
+                    shs[id][1, j] = (storage1.harmonics[i].c2[j] * (1 - blend)
                                     + storage2.harmonics[i].c2[j] * blend) * storage1.harmonicsMul;
                 for (int j = 0; j < 9; j++)
-                    shs[i][2, j] = (storage1.harmonics[i].c3[j] * (1 - blend)
+                    shs[id][2, j] = (storage1.harmonics[i].c3[j] * (1 - blend)
                                     + storage2.harmonics[i].c3[j] * blend) * storage1.harmonicsMul;
             }
         }

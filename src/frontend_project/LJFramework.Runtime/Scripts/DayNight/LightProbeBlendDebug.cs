@@ -33,16 +33,17 @@ public class LightProbeBlendDebug : MonoBehaviour
 
         for (int i = 0; i < storage1.harmonics.Length; i++)
         {
-            if (storage1.GetHarmonicsIdByPosition(ref poss, storage1.positions[i], storage1.precision) > -1)
+            int id = storage1.GetHarmonicsIdByPosition(ref poss, storage1.positions[i], storage1.precision);
+            if (id > -1)
             {
                 for (int j = 0; j < 9; j++)
-                    harmonics[i][0, j] = (storage1.harmonics[i].c1[j] * ((1 - blend))
+                    harmonics[id][0, j] = (storage1.harmonics[i].c1[j] * ((1 - blend))
                                     + storage2.harmonics[i].c1[j] * blend) * storage1.harmonicsMul;
                 for (int j = 0; j < 9; j++)
-                    harmonics[i][1, j] = (storage1.harmonics[i].c2[j] * (1 - blend)
+                    harmonics[id][1, j] = (storage1.harmonics[i].c2[j] * (1 - blend)
                                     + storage2.harmonics[i].c2[j] * blend) * storage1.harmonicsMul;
                 for (int j = 0; j < 9; j++)
-                    harmonics[i][2, j] = (storage1.harmonics[i].c3[j] * (1 - blend)
+                    harmonics[id][2, j] = (storage1.harmonics[i].c3[j] * (1 - blend)
                                     + storage2.harmonics[i].c3[j] * blend) * storage1.harmonicsMul;
             }
             else
