@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
-        public static Object FindObjectOfType(Type type) => GameObject.activeComponents.FirstOrDefault(type.IsInstanceOfType);
-
         public static T[] FindObjectsOfType<T>() where T : Object => GameObject.activeComponents.OfType<T>().ToArray();
     }
 

@@ -18,7 +18,7 @@ public class DepthFogManager : MonoBehaviour
 
     public void Start()
     {
-        lightingRef = (lightingScript)FindObjectOfType(typeof(lightingScript));
+        lightingRef = FindObjectOfType<lightingScript>();
         doOnce = false;
     }
 
