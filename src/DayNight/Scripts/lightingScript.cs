@@ -201,8 +201,7 @@ public class lightingScript : MonoBehaviour
         // 设置昼夜光照贴图
         this.hasNightLightmap = SetSecondLightmap(this.logError);
 
-        GameObject go;
-        go = GameObject.Find("LightProbes");
+        GameObject go = GameObject.Find("LightProbes");
         if (go != null)
         {
             var dayTransform = go.transform.Find("Day");
@@ -211,10 +210,10 @@ public class lightingScript : MonoBehaviour
                 storage1 = dayTransform.GetComponent<LightProbeStorage>();
             }
 
-            var nightGO = go.transform.Find("Night");
-            if (nightGO != null)
+            var nightTransform = go.transform.Find("Night");
+            if (nightTransform != null)
             {
-                storage2 = nightGO.GetComponent<LightProbeStorage>();
+                storage2 = nightTransform.GetComponent<LightProbeStorage>();
             }
         }
 
@@ -481,39 +480,39 @@ public class lightingScript : MonoBehaviour
 
     public static bool SetSecondLightmap(bool logError)
     {
-        List<Texture2D> secondLightMappers = null;
+        List<Texture2D> secondLightmaps = null;
         // 使用代码设置MaterialProperty
         MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
 
         var lightmapRoot = GameObject.Find("Lightmaps");
         if (lightmapRoot != null)
         {
-            var dayNightRoot = lightmapRoot.transform.Find("Night");
-            if (dayNightRoot != null)
+            var nightRoot = lightmapRoot.transform.Find("Night");
+            if (nightRoot != null)
             {
-                var lightmapStorage = dayNightRoot.GetComponentInChildren<ftLightmapsStorage>();
+                var lightmapStorage = nightRoot.GetComponentInChildren<ftLightmapsStorage>();
                 if (lightmapStorage != null && lightmapStorage.maps.Count > 0)
                 {
-                    secondLightMappers = lightmapStorage.maps;
+                    secondLightmaps = lightmapStorage.maps;
                 }
             }
         }
 
-        if (secondLightMappers != null)
+        if (secondLightmaps != null)
         {
-            var renders = FindObjectsOfType<Renderer>();
-            foreach (var renderer in renders)
+            var renderers = FindObjectsOfType<Renderer>();
+            foreach (var renderer in renderers)
             {
                 if (renderer.lightmapIndex != -1)
                 {
                     materialPropertyBlock.Clear();
-                    int mapIndex = renderer.lightmapIndex % secondLightMappers.Count;
-                    if (mapIndex < 0 || mapIndex > secondLightMappers.Count - 1)
+                    int mapIndex = renderer.lightmapIndex % secondLightmaps.Count;
+                    if (mapIndex < 0 || mapIndex > secondLightmaps.Count - 1)
                     {
-                        if (logError) Debug.LogError(string.Format("请求的lightmap index{0}超出了范围,lightmap2数量{1}", mapIndex, secondLightMappers.Count));
+                        if (logError) Debug.LogError(string.Format("请求的lightmap index{0}超出了范围,lightmap2数量{1}", mapIndex, secondLightmaps.Count));
                         continue;
                     }
-                    Texture2D map = secondLightMappers[mapIndex];
+                    Texture2D map = secondLightmaps[mapIndex];
                     if (map == null)
                     {
                         if (logError) Debug.LogError(string.Format("索引为{0}的lightmap2为空", mapIndex));
@@ -535,14 +534,14 @@ public class lightingScript : MonoBehaviour
 
     public static void ClearSecondLightmap()
     {
-        var renders = FindObjectsOfType<Renderer>();
-        foreach(var renderer in renders)
+        var renderers = FindObjectsOfType<Renderer>();
+        foreach(var renderer in renderers)
         {
             if (renderer.lightmapIndex != -1)
             {
-                MaterialPropertyBlock materialKeywordsToUse = new MaterialPropertyBlock();
-                materialKeywordsToUse.Clear();
-                renderer.SetPropertyBlock(materialKeywordsToUse);
+                MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
+                materialPropertyBlock.Clear();
+                renderer.SetPropertyBlock(materialPropertyBlock);
             }
         }
     }
