@@ -153,7 +153,7 @@ public class lightingScript : MonoBehaviour
     private bool inited = false;
 
     private UnityEngine.Rendering.SphericalHarmonicsL2[] shs;
-    private Vector3[] pss;
+    private Vector3[] probePositions;
 
 
     void Awake()
@@ -182,7 +182,7 @@ public class lightingScript : MonoBehaviour
         if (LightmapSettings.lightProbes != null)
         {
             shs = LightmapSettings.lightProbes.bakedProbes;
-            pss = LightmapSettings.lightProbes.positions;
+            probePositions = LightmapSettings.lightProbes.positions;
         }
 
         if (transform.GetComponentInChildren<Light>() != null && transform.GetComponentInChildren<Light>().type == LightType.Directional)
@@ -458,13 +458,13 @@ public class lightingScript : MonoBehaviour
 
         for (int i = 0; i < storage1.harmonics.Length; i++)
         {
-            int id = storage1.GetHarmonicsIdByPosition(ref pss, storage1.positions[i], storage1.precision);
+            int id = storage1.GetHarmonicsIdByPosition(ref probePositions, storage1.positions[i], storage1.precision);
             if (id > -1)
             {
                 if (id >= shs.Length) continue;
 
                 for (int j = 0; j < 9; j++)
-                    shs[id][0, j] = (storage1.harmonics[i].c1[j] * ((1 - blend))
+                    shs[id][0, j] = (storage1.harmonics[i].c1[j] * (1 - blend)
                                     + storage2.harmonics[i].c1[j] * blend) * storage1.harmonicsMul;
                 for (int j = 0; j < 9; j++)
                     shs[id][1, j] = (storage1.harmonics[i].c2[j] * (1 - blend)

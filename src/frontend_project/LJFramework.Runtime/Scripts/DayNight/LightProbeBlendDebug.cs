@@ -29,15 +29,15 @@ public class LightProbeBlendDebug : MonoBehaviour
     public void BlendAndApply()
     {
         var harmonics = LightmapSettings.lightProbes.bakedProbes;
-        var poss = LightmapSettings.lightProbes.positions;
+        var probePositions = LightmapSettings.lightProbes.positions;
 
         for (int i = 0; i < storage1.harmonics.Length; i++)
         {
-            int id = storage1.GetHarmonicsIdByPosition(ref poss, storage1.positions[i], storage1.precision);
+            int id = storage1.GetHarmonicsIdByPosition(ref probePositions, storage1.positions[i], storage1.precision);
             if (id > -1)
             {
                 for (int j = 0; j < 9; j++)
-                    harmonics[id][0, j] = (storage1.harmonics[i].c1[j] * ((1 - blend))
+                    harmonics[id][0, j] = (storage1.harmonics[i].c1[j] * (1 - blend)
                                     + storage2.harmonics[i].c1[j] * blend) * storage1.harmonicsMul;
                 for (int j = 0; j < 9; j++)
                     harmonics[id][1, j] = (storage1.harmonics[i].c2[j] * (1 - blend)
