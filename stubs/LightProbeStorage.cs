@@ -18,12 +18,12 @@ public class LightProbeStorage : MonoBehaviour
     public float precision;
     public float harmonicsMul = 1f;
 
-    // Index of the first of pss within precision of pos on every axis, or -1.
-    public int GetHarmonicsIdByPosition(ref Vector3[] pss, Vector3 pos, float precision)
+    // Index of the first of probePositions within precision of pos on every axis, or -1.
+    public int GetHarmonicsIdByPosition(ref Vector3[] probePositions, Vector3 pos, float precision)
     {
-        for (int i = 0; i < pss.Length; i++)
+        for (int i = 0; i < probePositions.Length; i++)
         {
-            if (Math.Abs(pss[i].x - pos.x) <= precision && Math.Abs(pss[i].y - pos.y) <= precision && Math.Abs(pss[i].z - pos.z) <= precision)
+            if (Math.Abs(probePositions[i].x - pos.x) <= precision && Math.Abs(probePositions[i].y - pos.y) <= precision && Math.Abs(probePositions[i].z - pos.z) <= precision)
                 return i;
         }
         return -1;
